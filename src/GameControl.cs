@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Security;
 using UnityEngine.UI;
 
 public class GameControl : MonoBehaviour {
@@ -313,6 +312,9 @@ public class GameControl : MonoBehaviour {
         QuestController.instance.RefreshAchievementsPanel(true);
         
         EnterMain(avoidMenu: true);
+        if(GeneralStats.ordersCompleted.content <= 0) {
+            PrepareForFirstTime();
+        }
 		// The in-game HUD and game-over panel are parked far off screen by world position instead
 		// of being deactivated.
 		ingameHUD.position = new Vector3(20, 20, 0);

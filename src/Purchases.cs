@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
-using Belnoren;
+using Hedron;
 
 public class Purchases : MonoBehaviour, IStoreListener
 {
@@ -120,7 +119,7 @@ public class Purchases : MonoBehaviour, IStoreListener
 
 					if(r != 0)
 					{
-						QuestController.instance.EvaluateQuests(0, 0, (QuestController.Objective)(r + 43));
+						QuestController.instance.EvaluateQuests(0, 0, (QuestController.Objective)(r + 44));
 						QuestController.QuestTemplate q = QuestController.instance.GetTutorialQuestWithID(r + 51);
 						q.progress.SetValue(1);
 					}
@@ -255,6 +254,7 @@ public class Purchases : MonoBehaviour, IStoreListener
 
     public void RestorePurchases()
     {
+		m_AppleExtensions.RestoreTransactions(OnTransactionsRestored);
     }
 
 

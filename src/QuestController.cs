@@ -42,6 +42,45 @@ public class QuestController : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        CreatePrefs();
+    }
+
+    /// <summary>
+    /// The prefs the quest slots, the templates and the achievements hold, under stable keys; an
+    /// achievement's pos is its place in the list as declared, kept across later sorts.
+    /// </summary>
+    void CreatePrefs()
+    {
+        for (int i = 0; i < activeQuests.Length; i++)
+        {
+            activeQuests[i] = new QuestInstance();
+            activeQuests[i].index = new PrefInt("quest" + i + "_index", Pref.MergeType.Local, -1);
+            activeQuests[i].progress = new PrefInt("quest" + i + "_progress", Pref.MergeType.Local, 0);
+            activeQuests[i].claimed = new PrefBool("quest" + i + "_claimed", Pref.MergeType.Local, false);
+            activeQuests[i].readyToChange = new PrefBool("quest" + i + "_readyToChange", Pref.MergeType.Local, false);
+            activeQuests[i].extraInfo = new PrefInt("quest" + i + "_extraInfo", Pref.MergeType.Local, -1);
+            activeQuests[i].questAttempts = new PrefInt("quest" + i + "_attempts", Pref.MergeType.Local, 0);
+        }
+        foreach (QuestTemplate[] templates in new QuestTemplate[][] { questsNormal, questsTutorial })
+        {
+            string prefix = templates == questsNormal ? "questNormal" : "questTutorial";
+            foreach (QuestTemplate t in templates)
+            {
+                t.claimed = new PrefBool(prefix + t.id + "_claimed", Pref.MergeType.Greater, false);
+                t.progress = new PrefInt(prefix + t.id + "_progress", Pref.MergeType.Greater, 0);
+                t.prize = new PrefInt(prefix + t.id + "_prize", Pref.MergeType.Greater, 0);
+                t.questAttempts = new PrefInt(prefix + t.id + "_attempts", Pref.MergeType.Greater, 0);
+            }
+        }
+        for (int i = 0; i < achievements.Count; i++)
+        {
+            if (achievements[i].progression == null)
+            {
+                achievements[i].pos = i;
+                achievements[i].progression = new PrefInt("achievement" + achievements[i].id + "_progression", Pref.MergeType.Greater, 0);
+                achievements[i].claimedStatus = new PrefInt("achievement" + achievements[i].id + "_claimed", Pref.MergeType.Greater, 0);
+            }
+        }
     }
 
 	public List<int> TutorialQuestsAchieved()

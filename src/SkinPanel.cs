@@ -63,6 +63,8 @@ public class SkinPanel : MonoBehaviour {
 			maniqui.color = maniquiNormalColor;
 			background.sprite = normalBackground;
 			body.color = Color.white;
+			back.color = Color.white;
+			front.color = Color.white;
 			foreach(SpriteRenderer hand in hands)
 			{
 				hand.color = Color.white;
@@ -95,8 +97,6 @@ public class SkinPanel : MonoBehaviour {
 			maniqui.color = maniquiLockedColor;
 			background.sprite = lockedBackground;
 			body.color = skinLockedColor;
-			// Back and front are tinted only in this branch. The unlocked branch never resets them
-			// to white, so they keep whatever colour they last had.
 			back.color = skinLockedColor;
 			front.color = skinLockedColor;
 			foreach(SpriteRenderer hand in hands)

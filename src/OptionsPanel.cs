@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The options board: shows whether the music is on and whether the game services are connected.
+/// </summary>
+public class OptionsPanel : MonoBehaviour {
+	public Image musicOnIcon;
+	public Image musicOffIcon;
+	public Image connectedIcon;
+	public Image disconnectedIcon;
+
+	public void UpdateOptionsBoard(){
+		musicOnIcon.enabled = Options.music.content;
+		musicOffIcon.enabled = !Options.music.content;
+		connectedIcon.enabled = Options.connected.content;
+		disconnectedIcon.enabled = !Options.connected.content;
+	}
+
+	public void Close(){
+		WoloAudio.WEvent ("button");
+		gameObject.SetActive (false);
+	}
+}
