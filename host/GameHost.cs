@@ -31,9 +31,13 @@ public static class GameHost
         curtain.Launch(() =>
         {
             Scene.LoadGameScene();
+            Console.WriteLine("[host] game scene loaded");
             Curtain.finished = true;
         });
+        loading = true;
     }
+
+    static bool loading;
 
     public static void Wait(float seconds)
     {
@@ -41,6 +45,11 @@ public static class GameHost
         for (int i = 0; i < frames && !EngineLoop.quitRequested; i++)
         {
             EngineLoop.Step(FrameTime);
+            if (loading && Curtain.instance == null)
+            {
+                loading = false;
+                Console.WriteLine("[host] loading curtain finished");
+            }
         }
     }
 
@@ -156,13 +165,14 @@ public static class GameHost
     }
 
     /// <summary>
-    /// A touch reaches only what is on screen: not parked off screen, not on a panel slid away.
+    /// A touch reaches only what is on screen: not parked off screen, not on a panel slid away
+    /// (a sliding strip itself may stand off screen while the panel it slid in is on it).
     /// </summary>
     static bool OnScreen(Transform t)
     {
         for (; t != null; t = t.parent)
         {
-            if (Mathf.Abs(t.position.x) >= Scene.ScreenHalfWidth || Mathf.Abs(t.position.y) >= Scene.ScreenHalfHeight)
+            if (!Scene.IsStrip(t) && (Mathf.Abs(t.position.x) >= Scene.ScreenHalfWidth || Mathf.Abs(t.position.y) >= Scene.ScreenHalfHeight))
             {
                 return false;
             }
@@ -270,9 +280,10 @@ public static class GameHost
         {
             sb.AppendLine(indent + go.name + ": " + Mathf.RoundToInt(image.fillAmount * 100) + "%");
         }
-        if (image != null && image.enabled && Scene.IsBadge(go))
+        SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
+        if ((image != null && image.enabled || sprite != null && sprite.enabled) && Scene.IsBadge(go))
         {
-            sb.AppendLine(indent + go.name + ": on");
+            sb.AppendLine(indent + go.name + (go.name.EndsWith(":") ? " on" : go.name.Contains(":") ? string.Empty : ": on"));
         }
         string figure = Scene.Describe(go);
         if (figure != null)

@@ -185,7 +185,7 @@ public static class Scene
         {
             swipe.pages[p] = RectObj("Page" + p, swipe.container, 10 * p, 0);
             SkinMenuPage page = swipe.pages[p].gameObject.AddComponent<SkinMenuPage>();
-            page.nullPanel = Obj("NoCostumeCard", page.transform, 0, 5);
+            page.nullPanel = Obj("NoCostumeCard", page.transform, 3, 3);
             page.nullPanel.SetActive(false);
             page.panels = Enumerable.Range(0, 8).Select(j => SkinCard(page.transform, j)).ToArray();
             skins.menuPages[p] = page;
@@ -193,6 +193,8 @@ public static class Scene
         skins.popup = SkinsPopup();
         skins.rateUsPopup = Comp<RateUsPoupup>("RateUsPopup", null);
         skins.rateUsPopup.description = Txt("Description", skins.rateUsPopup.transform);
+        Obj("CloseButton", skins.rateUsPopup.transform);
+        Obj("RateButton", skins.rateUsPopup.transform);
         skins.rateUsPopup.gameObject.SetActive(false);
 
         skins.refreshPanels = true;
@@ -222,7 +224,7 @@ public static class Scene
         card.tick = Img("Equipped:", card.transform);
         card.greenEdge = Img("GreenEdge", card.transform);
         card.buttonCanvas = Obj("ButtonCanvas", card.transform);
-        card.buttonBackground = Img("PriceButton", card.buttonCanvas.transform);
+        card.buttonBackground = Img("PriceTag", card.buttonCanvas.transform);
         card.buttonBackgroundMoney = new Sprite("price button");
         card.buttonBackgroundFree = new Sprite("free button");
         card.buttonLayout = card.buttonBackground.gameObject.AddComponent<HorizontalLayoutGroup>();
@@ -242,17 +244,20 @@ public static class Scene
     {
         SkinsPopupController popup = Comp<SkinsPopupController>("SkinsPopup", null);
         popup.popup = popup.gameObject;
-        popup.priceText = Txt("Price", popup.transform);
-        popup.currency = Img("Currency", popup.transform);
+        popup.buyButton = Obj("BuyButton", popup.transform);
+        popup.priceText = Txt("Price", popup.buyButton.transform);
+        popup.currency = Img("Currency", popup.buyButton.transform);
         popup.chefTransform = Obj("CookSpot", popup.transform).transform;
         popup.softCurrency = new Sprite("coin");
         popup.hardCurrency = new Sprite("gem");
         popup.littleBackground = Img("Background", popup.transform);
         popup.bigBackground = Img("BigBackground", popup.transform);
         popup.description = Txt("Description", popup.transform);
-        popup.buyButton = Obj("BuyButton", popup.transform);
         popup.installButton = Obj("InstallButton", popup.transform);
         popup.freeButtonText = Txt("InstallText", popup.installButton.transform);
+        Obj("CloseButton", popup.transform);
+        Obj("NextButton", popup.transform);
+        Obj("PrevButton", popup.transform);
         popup.gameObject.SetActive(false);
         return popup;
     }
@@ -271,7 +276,7 @@ public static class Scene
             card.normalBackground = new Sprite("chef card");
             card.lockedBackground = new Sprite("chef card locked");
             card.selectedBackground = new Sprite("chef card selected");
-            card.lockIcon = Comp<SpriteRenderer>("Lock", card.transform);
+            card.lockIcon = Comp<SpriteRenderer>("Locked:", card.transform);
             card.heartIcon = Img("Heart", card.transform);
             card.selectedIcon = Img("Selected:", card.transform);
             card.selectButton = Obj("SelectButton", card.transform);
@@ -282,6 +287,7 @@ public static class Scene
         popup.chefTransform = Obj("CookSpot", popup.transform);
         popup.progress = Txt("Progress", popup.transform);
         popup.clientBar = Img("ProgressBar", popup.transform);
+        Obj("CloseButton", popup.transform);
         popup.gameObject.SetActive(false);
         gc.chefPopup = popup;
         return panel.gameObject;
@@ -432,6 +438,7 @@ public static class Scene
         coins.hardCoinSprite = new Sprite("gem");
         coins.topText = Txt("Title", coins.transform);
         coins.coinNumberText = Txt("Amount", coins.transform);
+        Obj("CloseButton", coins.transform);
         coins.gameObject.SetActive(false);
         quests.coinsPopup = coins;
 
@@ -443,6 +450,7 @@ public static class Scene
         ingredient.ingredientSprites = Sprites("ingredient", 7);
         ingredient.extraSprites = Sprites("extra", 3);
         ingredient.shakeIcon = Shake(ingredient.transform);
+        Obj("CloseButton", ingredient.transform);
         ingredient.gameObject.SetActive(false);
         quests.ingredientPopup = ingredient;
 
@@ -451,6 +459,7 @@ public static class Scene
         skin.chefTransform = Obj("CookSpot", skin.transform).transform;
         skin.titleText = Txt("Title", skin.transform);
         skin.nameText = Txt("Name", skin.transform);
+        Obj("CloseButton", skin.transform);
         skin.gameObject.SetActive(false);
         quests.skinPopup = skin;
 
@@ -461,6 +470,7 @@ public static class Scene
         store.coinsQty = Enumerable.Range(0, 3).Select(i => Txt("CoinsPack" + i, store.transform, "", -3, 2 - i)).ToArray();
         store.coinsPrice = Enumerable.Range(0, 3).Select(i => Txt("CoinsPack" + i + "Price", store.transform, "", 3, 2 - i)).ToArray();
         store.scenarioPackPrice = Txt("RestaurantsPackPrice", store.transform, "", 3, -2);
+        Obj("CloseButton", store.transform);
         store.gameObject.SetActive(false);
         gc.store = store;
 
@@ -469,6 +479,7 @@ public static class Scene
         options.musicOffIcon = Img("Music: off", options.transform);
         options.connectedIcon = Img("Game services: signed in", options.transform);
         options.disconnectedIcon = Img("Game services: not signed in", options.transform);
+        Obj("CloseButton", options.transform);
         options.gameObject.SetActive(false);
         gc.optionsMenu = options;
 
@@ -557,6 +568,11 @@ public static class Scene
         }
     }
 
+    public static bool IsStrip(Transform t)
+    {
+        return t.name == "Panels" || t.name == "PagesStrip";
+    }
+
     public static bool IsBar(GameObject go)
     {
         return go.name.EndsWith("Bar");
@@ -584,6 +600,15 @@ public static class Scene
                 + (cook.lockRenderer.enabled ? " (locked)" : string.Empty)
                 + (cook.skinID >= 0 ? " wearing costume " + cook.skinID : string.Empty)
                 + (cook.fire[0].enabled ? " on fire" : string.Empty);
+        }
+        SkinPanel card = go.GetComponent<SkinPanel>();
+        if (card != null)
+        {
+            return "costume " + card.skinID;
+        }
+        if (go.name == "NoCostumeCard")
+        {
+            return "no costume (SkinsController.RemoveSkin)";
         }
         ScenarioContoller restaurant = go.GetComponent<ScenarioContoller>();
         if (restaurant != null)

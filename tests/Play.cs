@@ -28,6 +28,42 @@ public static class Play
     }
 
     /// <summary>
+    /// Plays a round in the current restaurant: each order is a host `serve` line's words, handed
+    /// to the next client; then waits for time up.
+    /// </summary>
+    public static string Round(params string[] orders)
+    {
+        string output = Lines("GameControl.PlayButton");
+        foreach (string order in orders)
+        {
+            output += Lines("wait 0.6", "serve " + order);
+        }
+        for (int i = 0; i < 300 && GameControl.instance.status != GameControl.GameStatus.gameOver; i++)
+        {
+            GameHost.Wait(1);
+        }
+        return output;
+    }
+
+    /// <summary>
+    /// From the results through the clients' summary, closing each popup as it comes, until its
+    /// continue button shows.
+    /// </summary>
+    public static string Summary()
+    {
+        string output = Lines("GameOverUI.Continue");
+        for (int i = 0; i < 60 && !GameControl.instance.clienchefsPanel.continueButton.activeSelf; i++)
+        {
+            output += Lines("wait 1");
+            QuestController quests = QuestController.instance;
+            output += quests.ingredientPopup.popup.activeSelf ? Lines("IngredientPopup.Close") : string.Empty;
+            output += quests.coinsPopup.popup.activeSelf ? Lines("CoinsPopup.Close") : string.Empty;
+            output += quests.skinPopup.popup.activeSelf ? Lines("NewSkinPopupController.Close") : string.Empty;
+        }
+        return output;
+    }
+
+    /// <summary>
     /// Types the lines and returns what the host printed.
     /// </summary>
     public static string Lines(params string[] lines)
