@@ -42,7 +42,7 @@ public static class GameHost
     public static void Wait(float seconds)
     {
         int frames = Mathf.RoundToInt(seconds / FrameTime);
-        for (int i = 0; i < frames && !EngineLoop.quitRequested; i++)
+        for (int i = 0; i < frames; i++)
         {
             EngineLoop.Step(FrameTime);
             if (loading && Curtain.instance == null)

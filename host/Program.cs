@@ -24,7 +24,7 @@ public static class Program
         Console.WriteLine("[host] save file: " + save);
         GameHost.Start(save, seed);
         string line;
-        while ((line = Console.ReadLine()) != null && !UnityEngine.EngineLoop.quitRequested)
+        while ((line = Console.ReadLine()) != null)
         {
             GameHost.Execute(line);
         }

@@ -30,7 +30,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreExtension { }
@@ -201,18 +200,6 @@ namespace UnityEngine.Purchasing
         }
 
         public T GetExtension<T>() where T : IStoreExtension { return (T)(IStoreExtension)this; }
-
-        public void InitiatePurchase(string productId)
-        {
-            Product product = products.WithID(productId);
-            if (product == null)
-            {
-                Console.WriteLine("[store] purchase " + productId + ": unavailable");
-                listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
-                return;
-            }
-            InitiatePurchase(product);
-        }
 
         public void InitiatePurchase(Product product)
         {

@@ -61,22 +61,6 @@ namespace UnityEngine
             return Engine.InstantiateAny(original, parent, true);
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var result = new List<T>();
-            foreach (var go in Engine.objects)
-                if (go is T t && go.activeInHierarchy) result.Add(t);
-            foreach (var c in Engine.components)
-                if (c is T t && !c.m_destroyed && c.m_gameObject.activeInHierarchy) result.Add(t);
-            return result.ToArray();
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            var all = FindObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
-        }
-
         internal Object CloneRaw()
         {
             var copy = (Object)MemberwiseClone();
@@ -221,13 +205,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in m_components)
-                if (type.IsInstanceOfType(c) && !c.m_destroyed) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var result = new List<T>();
@@ -236,43 +213,9 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            foreach (var go in Engine.Subtree(this))
-            {
-                if (!go.activeInHierarchy) continue;
-                var found = go.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var result = new List<T>();
-            foreach (var go in Engine.Subtree(this))
-                if (includeInactive || go.activeInHierarchy) result.AddRange(go.GetComponents<T>());
-            return result.ToArray();
-        }
-
         public void SendMessage(string methodName)
         {
-            Engine.SendMessage(this, methodName, null, false, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            Engine.SendMessage(this, methodName, value, true, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            Engine.SendMessage(this, methodName, null, false, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            Engine.SendMessage(this, methodName, value, true, options);
+            Engine.SendMessage(this, methodName);
         }
     }
 
@@ -295,13 +238,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 
-        public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return m_gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
         // Engine types that own reference-type values (not Objects) deep-copy them here after a clone.
         internal virtual void AfterClone() { }
     }
@@ -320,11 +256,6 @@ namespace UnityEngine
                 if (!m_destroyed && !(m_gameObject is null)) Engine.Sync(this);
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return m_enabled && !(m_gameObject is null) && !m_gameObject.m_asset && m_gameObject.activeInHierarchy; }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -333,11 +264,6 @@ namespace UnityEngine
         {
             if (m_destroyed) return;
             Engine.invokes.Add(new Engine.InvokeEntry { owner = this, method = methodName, due = Engine.time + delay });
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.invokes.RemoveAll(e => ReferenceEquals(e.owner, this));
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -357,14 +283,6 @@ namespace UnityEngine
             Engine.coroutines.Add(co);
             Engine.Advance(co);
             return co;
-        }
-
-        public void StopAllCoroutines() { Engine.StopCoroutinesOf(this); }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine is null || !ReferenceEquals(routine.m_owner, this)) return;
-            Engine.FinishCoroutine(routine);
         }
     }
 
@@ -387,7 +305,6 @@ namespace UnityEngine
         internal Coroutine() { }
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     // ------------------------------------------------------------------------------------------
     // Transforms
@@ -476,10 +393,6 @@ namespace UnityEngine
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
-        public static Vector2 up { get { return new Vector2(0f, 1f); } }
-        public static Vector2 down { get { return new Vector2(0f, -1f); } }
-        public static Vector2 left { get { return new Vector2(-1f, 0f); } }
-        public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 
@@ -490,7 +403,6 @@ namespace UnityEngine
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
         public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
-        public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -525,9 +437,6 @@ namespace UnityEngine
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-        public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-        public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
-        public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 
@@ -541,7 +450,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
-        public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -578,10 +486,6 @@ namespace UnityEngine
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 235f / 255f, 4f / 255f, 1f); } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 
         public static Color Lerp(Color x, Color y, float t)
@@ -627,10 +531,8 @@ namespace UnityEngine
 
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int i) { return Math.Abs(i); }
 
         public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
@@ -647,30 +549,14 @@ namespace UnityEngine
             return length - Math.Abs(m - length);
         }
 
-        // Halves round to the even number, like Math.Round.
-        public static float Round(float f) { return (float)Math.Round(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Sin(float f) { return (float)Math.Sin(f); }
-        public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-
-        public static bool Approximately(float a, float b)
-        {
-            float tolerance = Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-            return Math.Abs(b - a) < tolerance;
-        }
     }
 
     public static class Random
     {
         internal static System.Random s_rng = new System.Random();
-
-        public static float value { get { return (float)s_rng.NextDouble(); } }
 
         public static void InitState(int seed) { s_rng = new System.Random(seed); }
 
@@ -747,7 +633,6 @@ namespace UnityEngine
         static float s_timeScale = 1f;
 
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get { return (float)Engine.time; } }
         public static float timeSinceLevelLoad { get { return (float)Engine.timeSinceLevelLoad; } }
         public static int frameCount { get; internal set; }
@@ -762,7 +647,6 @@ namespace UnityEngine
         {
             s_timeScale = 1f;
             deltaTime = 0f;
-            unscaledDeltaTime = 0f;
             frameCount = 0;
             Engine.time = 0;
             Engine.timeSinceLevelLoad = 0;
@@ -787,7 +671,6 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return s_thisFrame.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_thisFrame.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_thisFrame.Contains(key); }
     }
 
     public static class Screen
@@ -816,21 +699,13 @@ namespace UnityEngine
     {
         public static int targetFrameRate { get; set; } = -1;
         public static string version { get; set; } = "1.0";
-        public static bool isEditor { get { return false; } }
 
         public static void OpenURL(string url) { Console.Out.WriteLine("[url] " + url); }
-
-        public static void Quit()
-        {
-            Console.Out.WriteLine("[quit]");
-            EngineLoop.quitRequested = true;
-        }
     }
 
     public static class Debug
     {
         public static void Log(object message) { Write("[log] ", message); }
-        public static void LogWarning(object message) { Write("[warning] ", message); }
         public static void LogError(object message) { Write("[error] ", message); }
 
         static void Write(string prefix, object message)
@@ -862,12 +737,6 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return default(T);
             return JsonSerializer.Deserialize<T>(json, s_options);
         }
-
-        public static string ToJson(object obj)
-        {
-            if (obj == null) return "";
-            return JsonSerializer.Serialize(obj, obj.GetType(), s_options);
-        }
     }
 
     public static class PlayerPrefs
@@ -883,25 +752,12 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { s_values[key] = value; s_dirty = true; }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return s_values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value) { s_values[key] = value; s_dirty = true; }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return s_values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         }
 
         public static void SetString(string key, string value) { s_values[key] = value ?? ""; s_dirty = true; }
-
-        public static bool HasKey(string key) { return s_values.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { if (s_values.Remove(key)) s_dirty = true; }
-
-        public static void DeleteAll() { s_values.Clear(); s_dirty = true; }
 
         public static void Save()
         {
@@ -925,7 +781,6 @@ namespace UnityEngine
                     switch (pair.Value)
                     {
                         case int i: w.WriteNumber("int", i); break;
-                        case float f: w.WriteNumber("float", f); break;
                         default: w.WriteString("string", (string)pair.Value); break;
                     }
                     w.WriteEndObject();
@@ -946,7 +801,6 @@ namespace UnityEngine
                         switch (typed.Name)
                         {
                             case "int": s_values[entry.Name] = typed.Value.GetInt32(); break;
-                            case "float": s_values[entry.Name] = typed.Value.GetSingle(); break;
                             case "string": s_values[entry.Name] = typed.Value.GetString(); break;
                         }
                     }
@@ -971,8 +825,6 @@ namespace UnityEngine
         public Material() { }
 
         public void SetFloat(string name, float value) { m_floats[name] = value; }
-
-        public float GetFloat(string name) { return m_floats.TryGetValue(name, out var v) ? v : 0f; }
     }
 
     public class Renderer : Component
@@ -980,21 +832,18 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
-        public Material material { get; set; }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
     }
 
     public class ParticleSystem : Component
     {
         bool m_playing;
         public void Play() { m_playing = true; }
-        public void Stop() { m_playing = false; }
         public bool isPlaying { get { return m_playing; } }
     }
 
@@ -1004,7 +853,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public class GUIStyle { }
@@ -1049,7 +897,6 @@ namespace UnityEngine
     public static class EngineLoop
     {
         public static bool muteLogs;
-        public static bool quitRequested;
 
         /// <summary>Live scene objects (not prefabs, not destroyed) in creation order.</summary>
         public static IEnumerable<GameObject> SceneObjects { get { return Engine.objects.ToArray(); } }
@@ -1096,7 +943,6 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Engine.time += Time.deltaTime;
             Engine.timeSinceLevelLoad += Time.deltaTime;
@@ -1150,7 +996,7 @@ namespace UnityEngine
             finally { muteLogs = wasMuted; }
         }
 
-        /// <summary>Forgets every object (no callbacks) and resets Time, Input, quitRequested and PlayerPrefs.</summary>
+        /// <summary>Forgets every object (no callbacks) and resets Time, Input and PlayerPrefs.</summary>
         public static void Reset()
         {
             foreach (var go in Engine.objects) Engine.MarkDestroyed(go);
@@ -1165,7 +1011,6 @@ namespace UnityEngine
             Time.ResetAll();
             Input.s_pending.Clear();
             Input.s_thisFrame.Clear();
-            quitRequested = false;
             PlayerPrefs.s_values.Clear();
             PlayerPrefs.s_path = null;
             PlayerPrefs.s_dirty = false;
@@ -1407,24 +1252,6 @@ namespace UnityEngine
             return found;
         }
 
-        static MethodInfo FindOneArgMethod(Type type, string name, object value)
-        {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (var t = type; t != null && t != typeof(object); t = t.BaseType)
-            {
-                foreach (var m in t.GetMethods(flags))
-                {
-                    if (m.Name != name) continue;
-                    var ps = m.GetParameters();
-                    if (ps.Length != 1) continue;
-                    var pt = ps[0].ParameterType;
-                    if (value == null ? (!pt.IsValueType || Nullable.GetUnderlyingType(pt) != null) : pt.IsInstanceOfType(value))
-                        return m;
-                }
-            }
-            return null;
-        }
-
         internal static object CallLifecycle(Component c, string name)
         {
             var m = FindMethod(c.GetType(), name, Type.EmptyTypes);
@@ -1447,22 +1274,15 @@ namespace UnityEngine
             Debug.LogError(e.ToString());
         }
 
-        internal static void SendMessage(GameObject go, string methodName, object value, bool hasValue, SendMessageOptions options)
+        internal static void SendMessage(GameObject go, string methodName)
         {
-            bool received = false;
             foreach (var c in go.m_components.ToArray())
             {
                 if (!(c is MonoBehaviour mb) || mb.m_destroyed) continue;
-                MethodInfo m = hasValue ? FindOneArgMethod(mb.GetType(), methodName, value) : null;
-                object[] args = null;
-                if (m != null) args = new[] { value };
-                else m = FindMethod(mb.GetType(), methodName, Type.EmptyTypes);
+                MethodInfo m = FindMethod(mb.GetType(), methodName, Type.EmptyTypes);
                 if (m == null) continue;
-                received = true;
-                Call(m, mb, args);
+                Call(m, mb, null);
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         // ---- destruction ----

@@ -20,7 +20,6 @@ namespace UnityEngine.UI
         }
 
         public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
-        public int fontSize { get; set; } = 14;
     }
 
     public class Image : Graphic

@@ -8,13 +8,12 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-    public enum EaseType { linear, easeInBack, easeOutBack, easeInOutCubic, easeOutBounce, easeInCubic, easeOutCubic, easeInOutBack, spring }
+    public enum EaseType { linear, easeInBack, easeOutBack, easeInOutCubic, easeOutBounce }
 
     float from, to, duration, elapsed;
     EaseType ease;
-    object onUpdate;            // Action<float> or a method name for SendMessage
+    Action<float> onUpdate;
     string onComplete;
-    GameObject onCompleteTarget;
     bool stopped;
 
     public static Hashtable Hash(params object[] args)
@@ -39,9 +38,8 @@ public class iTween : MonoBehaviour
         tween.ease = EaseType.linear;
         if (a.TryGetValue("easetype", out object e) && e != null)
             tween.ease = e is EaseType et ? et : (EaseType)Enum.Parse(typeof(EaseType), e.ToString(), true);
-        a.TryGetValue("onupdate", out tween.onUpdate);
+        if (a.TryGetValue("onupdate", out object update)) tween.onUpdate = update as Action<float>;
         if (a.TryGetValue("oncomplete", out object complete)) tween.onComplete = complete as string;
-        tween.onCompleteTarget = a.TryGetValue("oncompletetarget", out object ct) && ct is GameObject go ? go : target;
     }
 
     public static void Stop(GameObject target)
@@ -59,45 +57,29 @@ public class iTween : MonoBehaviour
         elapsed += Time.deltaTime;
         if (elapsed < duration)
         {
-            SendUpdate(from + (to - from) * Ease(ease, elapsed / duration));
+            onUpdate?.Invoke(from + (to - from) * Ease(ease, elapsed / duration));
             return;
         }
         stopped = true;
-        SendUpdate(to);
+        onUpdate?.Invoke(to);
         // Destroyed before oncomplete, so a tween that oncomplete starts on the same object lives on.
         Destroy(this);
-        if (!string.IsNullOrEmpty(onComplete) && onCompleteTarget != null)
-            onCompleteTarget.SendMessage(onComplete);
+        if (!string.IsNullOrEmpty(onComplete))
+            gameObject.SendMessage(onComplete);
     }
 
-    void SendUpdate(float value)
-    {
-        if (onUpdate is Action<float> action) action(value);
-        else if (onUpdate is string method) gameObject.SendMessage(method, value);
-    }
-
-    // Eased progress for t in [0, 1]; 0 maps to 0 and 1 to 1, the Back, Bounce and spring shapes
+    // Eased progress for t in [0, 1]; 0 maps to 0 and 1 to 1, the Back and Bounce shapes
     // overshoot or rebound in between.
     static float Ease(EaseType type, float t)
     {
         const float back = 1.70158f;
         switch (type)
         {
-            case EaseType.easeInCubic: return t * t * t;
-            case EaseType.easeOutCubic: { float u = t - 1; return u * u * u + 1; }
             case EaseType.easeInOutCubic:
                 if (t < 0.5f) return 4 * t * t * t;
                 { float u = 2 * t - 2; return u * u * u / 2 + 1; }
             case EaseType.easeInBack: return t * t * ((back + 1) * t - back);
             case EaseType.easeOutBack: { float u = t - 1; return u * u * ((back + 1) * u + back) + 1; }
-            case EaseType.easeInOutBack:
-                {
-                    const float s = back * 1.525f;
-                    float u = 2 * t;
-                    if (u < 1) return u * u * ((s + 1) * u - s) / 2;
-                    u -= 2;
-                    return (u * u * ((s + 1) * u + s) + 2) / 2;
-                }
             case EaseType.easeOutBounce:
                 {
                     const float k = 7.5625f, d = 2.75f;
@@ -107,9 +89,6 @@ public class iTween : MonoBehaviour
                     t -= 2.625f / d;
                     return k * t * t + 0.984375f;
                 }
-            case EaseType.spring:
-                // A damped oscillation about the end value: cos(4.5 pi) is 0, so t = 1 lands on 1.
-                return 1 - (float)(Math.Cos(t * Math.PI * 4.5) * Math.Exp(-6 * t));
             default: return t;
         }
     }
