@@ -297,10 +297,11 @@ public static class Scene
     {
         RectTransform panel = RectObj("UpgradesPanel", panels, 10, 0);
         UpgradesPanelController upgrades = panel.gameObject.AddComponent<UpgradesPanelController>();
-        string[] names = { "Time", "Tips", "Gems" };
-        upgrades.nameTexts = names.Select((n, i) => Txt(n + "Name", panel, "", 0, 3 - 2 * i)).ToArray();
-        upgrades.levelTexts = names.Select((n, i) => Txt(n + "Level", panel, "", 0, 3 - 2 * i)).ToArray();
-        upgrades.priceTexts = names.Select((n, i) => Txt(n + "Price", panel, "", 0, 3 - 2 * i)).ToArray();
+        string[] names = { "More time", "Bigger tips", "More gems" };
+        Transform[] rows = names.Select((n, i) => Obj("Upgrade" + i, panel, 0, 3 - 2 * i).transform).ToArray();
+        upgrades.nameTexts = rows.Select((r, i) => Txt("Name", r, names[i])).ToArray();
+        upgrades.levelTexts = rows.Select(r => Txt("Level", r)).ToArray();
+        upgrades.priceTexts = rows.Select(r => Txt("NextPrice", r)).ToArray();
         return panel.gameObject;
     }
 
@@ -364,7 +365,7 @@ public static class Scene
         a.description = Txt("Description", a.transform);
         a.progressText = Txt("ProgressText", a.transform);
         a.progressBar = Img("AchievementBar", a.transform);
-        a.tierStars = Enumerable.Range(0, 3).Select(s => Img("Star" + s, a.transform)).ToArray();
+        a.tierStars = Enumerable.Range(0, 3).Select(s => Img("Tier" + (s + 1) + " claimed:", a.transform)).ToArray();
         a.rewardText = Txt("RewardGems", a.transform);
         a.claimButton = Obj("ClaimButton", a.transform);
         return a;
@@ -600,6 +601,21 @@ public static class Scene
                 + (cook.lockRenderer.enabled ? " (locked)" : string.Empty)
                 + (cook.skinID >= 0 ? " wearing costume " + cook.skinID : string.Empty)
                 + (cook.fire[0].enabled ? " on fire" : string.Empty);
+        }
+        ShakeIcon shake = go.GetComponent<ShakeIcon>();
+        if (shake != null && shake.glass.enabled)
+        {
+            return "shake icon: colours " + string.Join(" ", shake.layers.Where(l => l.enabled).Select(l => shake.colors.ToList().IndexOf(l.color)))
+                + (shake.sirup.enabled ? " + chocolate syrup" : string.Empty) + (shake.cream.enabled ? " + cream" : string.Empty);
+        }
+        Image icon = go.GetComponent<Image>();
+        if (icon != null && icon.enabled && icon.sprite != null && go.name.EndsWith("Icon") && go.transform.parent.GetComponent<MissionPanel>() != null)
+        {
+            return "icon: " + icon.sprite.name;
+        }
+        if (go.name == "LevelBar" && go.GetComponent<CanvasGroup>() != null)
+        {
+            return "xp bar " + (go.GetComponent<CanvasGroup>().alpha >= 1 ? "shown" : go.GetComponent<CanvasGroup>().alpha <= 0 ? "hidden" : "fading");
         }
         SkinPanel card = go.GetComponent<SkinPanel>();
         if (card != null)
