@@ -484,7 +484,7 @@ public static class Scene
         options.gameObject.SetActive(false);
         gc.optionsMenu = options;
 
-        gc.logGO = Obj("LogView", null);
+        gc.logGO = Obj("LogViewPanel", null);
         gc.logText = Txt("Log", gc.logGO.transform);
         gc.logGO.SetActive(false);
     }
