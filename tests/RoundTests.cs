@@ -8,8 +8,9 @@ public class RoundTests
     public void ARoundPaysTipsCountsOrdersAndGivesTheClientCooksTheirProgress()
     {
         Play.Start();
-        Play.Round("burger 7 3 6", "shake 0 2", "burger 7 extra 1 fire");
+        string output = Play.Round("burger 7 3 6", "shake 0 2", "burger 7 extra 1 fire");
 
+        Assert.Equal(3, output.Split(", +2s").Length - 1);
         Assert.Equal(GameControl.GameStatus.gameOver, GameControl.instance.status);
         Assert.Equal(4, GeneralStats.ordersCompleted.content);
         Assert.Equal(3, GeneralStats.totalRecord.content);
