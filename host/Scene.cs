@@ -613,9 +613,10 @@ public static class Scene
         {
             return "icon: " + icon.sprite.name;
         }
-        if (go.name == "LevelBar" && go.GetComponent<CanvasGroup>() != null)
+        CanvasGroup group = go.GetComponent<CanvasGroup>();
+        if (go.name == "LevelBar" && group != null)
         {
-            return "xp bar " + (go.GetComponent<CanvasGroup>().alpha >= 1 ? "shown" : go.GetComponent<CanvasGroup>().alpha <= 0 ? "hidden" : "fading");
+            return "xp bar " + (group.alpha >= 1 ? "shown" : group.alpha <= 0 ? "hidden" : "fading");
         }
         SkinPanel card = go.GetComponent<SkinPanel>();
         if (card != null)
@@ -636,7 +637,6 @@ public static class Scene
         {
             return "restaurant curtain: " + (curtain.curtain.localPosition == curtain.openPosition ? "open" : curtain.curtain.localPosition == curtain.closedPosition ? "closed" : "opening");
         }
-        CanvasGroup group = go.GetComponent<CanvasGroup>();
         if (go.name.EndsWith("Button") && (group == null || group.interactable))
         {
             return "(" + go.name + ")";

@@ -46,16 +46,20 @@ public static class Play
     }
 
     /// <summary>
-    /// From the results through the clients' summary, closing each popup as it comes, until its
-    /// continue button shows.
+    /// From the results through the clients' summary, closing each popup as it comes (after
+    /// atReward, for a level's reward popup), until its continue button shows.
     /// </summary>
-    public static string Summary()
+    public static string Summary(Action atReward = null)
     {
         string output = Lines("GameOverUI.Continue");
         for (int i = 0; i < 60 && !GameControl.instance.clienchefsPanel.continueButton.activeSelf; i++)
         {
             output += Lines("wait 1");
             QuestController quests = QuestController.instance;
+            if (atReward != null && (quests.ingredientPopup.popup.activeSelf || quests.coinsPopup.popup.activeSelf))
+            {
+                atReward();
+            }
             output += quests.ingredientPopup.popup.activeSelf ? Lines("IngredientPopup.Close") : string.Empty;
             output += quests.coinsPopup.popup.activeSelf ? Lines("CoinsPopup.Close") : string.Empty;
             output += quests.skinPopup.popup.activeSelf ? Lines("NewSkinPopupController.Close") : string.Empty;

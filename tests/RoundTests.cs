@@ -130,17 +130,8 @@ public class RoundTests
         Play.Start(before: () => GeneralStats.zonesActualXP.prefs[0].SetValue(3, false));
         Play.Round("burger 7", "burger 7", "burger 7", "burger 7", "burger 7", "burger 7", "burger 7", "burger 7", "burger 7", "burger 7", "burger 7", "burger 7");
         ClienchefsGameOverController summary = GameControl.instance.clienchefsPanel;
-        Play.Lines("GameOverUI.Continue");
         List<float> atRewards = new List<float>();
-        for (int i = 0; i < 30 && !summary.continueButton.activeSelf; i++)
-        {
-            Play.Lines("wait 1");
-            if (QuestController.instance.ingredientPopup.popup.activeSelf || QuestController.instance.coinsPopup.popup.activeSelf)
-            {
-                atRewards.Add(summary.levelBar.fillAmount);
-                Play.Lines(QuestController.instance.coinsPopup.popup.activeSelf ? "CoinsPopup.Close" : "IngredientPopup.Close");
-            }
-        }
+        Play.Summary(() => atRewards.Add(summary.levelBar.fillAmount));
 
         Assert.Equal(2, atRewards.Count);
         Assert.All(atRewards, fill => Assert.Equal(1f, fill, 3));
