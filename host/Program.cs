@@ -24,7 +24,7 @@ public static class Program
         Console.WriteLine("[host] save file: " + save);
         GameHost.Start(save, seed);
         string line;
-        while ((line = Console.ReadLine()) != null)
+        while (!UnityEngine.EngineLoop.quit && (line = Console.ReadLine()) != null)
         {
             GameHost.Execute(line);
         }

@@ -302,6 +302,10 @@ public static class Scene
         upgrades.nameTexts = rows.Select((r, i) => Txt("Name", r, names[i])).ToArray();
         upgrades.levelTexts = rows.Select(r => Txt("Level", r)).ToArray();
         upgrades.priceTexts = rows.Select(r => Txt("NextPrice", r)).ToArray();
+        foreach (Transform row in rows)
+        {
+            Obj("BuyButton", row);
+        }
         return panel.gameObject;
     }
 
@@ -480,6 +484,8 @@ public static class Scene
         options.musicOffIcon = Img("Music: off", options.transform);
         options.connectedIcon = Img("Game services: signed in", options.transform);
         options.disconnectedIcon = Img("Game services: not signed in", options.transform);
+        Obj("MusicButton", options.transform);
+        Obj("GameServicesButton", options.transform);
         Obj("CloseButton", options.transform);
         options.gameObject.SetActive(false);
         gc.optionsMenu = options;
@@ -550,6 +556,7 @@ public static class Scene
     {
         ExitPopup popup = Comp<ExitPopup>("ExitPopup", null);
         Txt("Question", popup.transform, "Leave the game?");
+        Obj("YesButton", popup.transform);
         Obj("NoButton", popup.transform);
         EngineLoop.MakePrefab(popup.gameObject);
         return popup.gameObject;

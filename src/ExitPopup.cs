@@ -13,4 +13,9 @@ public class ExitPopup : MonoBehaviour {
 		WoloAudio.WEvent ("button");
 		Destroy (gameObject);
 	}
+
+	public void Yes(){
+		WoloAudio.WEvent ("button");
+		Application.Quit ();
+	}
 }

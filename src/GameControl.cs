@@ -104,6 +104,7 @@ public class GameControl : MonoBehaviour {
 
     void Awake() {
         instance = this;
+        Application.logMessageReceived += (condition, stackTrace, type) => log += condition + "\n";
     }
 
     int pagina = 0;

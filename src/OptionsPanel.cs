@@ -17,6 +17,25 @@ public class OptionsPanel : MonoBehaviour {
 		disconnectedIcon.enabled = !Options.connected.content;
 	}
 
+	public void Music(){
+		WoloAudio.WEvent ("button");
+		Options.music.SetValue (!Options.music.content, false);
+		Options.RefreshOptionsStatic ();
+		UpdateOptionsBoard ();
+	}
+
+	/// <summary>
+	/// Turning the game services on signs in, as GameControl.Start does for a connected player.
+	/// </summary>
+	public void GameServices(){
+		WoloAudio.WEvent ("button");
+		Options.connected.SetValue (!Options.connected.content, false);
+		if (Options.connected.content) {
+			GCenter.Initialize ();
+		}
+		UpdateOptionsBoard ();
+	}
+
 	public void Close(){
 		WoloAudio.WEvent ("button");
 		gameObject.SetActive (false);

@@ -2142,7 +2142,7 @@ public class QuestController : MonoBehaviour
             case Objective.Extra:
                 for (int i = 0; i < ordersFinished.Count; i++)
                 {
-                    if (ordersFinished[i].finished && ordersFinished[i].extraAdded > 0)
+                    if (ordersFinished[i].finished && ordersFinished[i].extraAdded >= 0)
                     {
                         result++;
                     }

@@ -61,6 +61,27 @@ public class UpgradesPanelController : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// The buy button: pays the next level's price and raises the level, or opens the store when the
+	/// coins are short. At the last level it does nothing.
+	/// </summary>
+	public void Buy(int upgrade){
+		int price = NextPrice (upgrade);
+		if (price < 0) {
+			return;
+		}
+		if (GeneralStats.coins.content < price) {
+			GameControl.instance.Store ();
+			return;
+		}
+		WoloAudio.WEvent ("button");
+		GeneralStats.coins.Add (-price);
+		Level (upgrade).SetValue (Level (upgrade).content + 1, false);
+		GameControl.instance.RefreshCoins ();
+		Refresh ();
+		GameControl.instance.RefreshNotified ();
+	}
+
 	public void RefreshLocalizedTexts(){
 		for (int i = 0; i < nameTexts.Length; i++) {
 			nameTexts [i].text = Localization.GetText ("upgrades_panel", 2 + i);

@@ -1,7 +1,7 @@
 // Stands in for the game maker's shared SDK and services: saved preferences (Pref*), cloud save
 // (SaveCentral), remote config (ServerConfigs), the player backend (Octahedron), game services
 // sign-in (GCenter), and the Hedron tools (consent, clock, ads). There is no server or cloud here:
-// preferences live in PlayerPrefs only, nothing merges, nobody is signed in.
+// preferences live in PlayerPrefs only, nothing merges, sign-in is a local player.
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -119,16 +119,18 @@ public static class Octahedron
     public static void CheckUnlocks(Action done) { done?.Invoke(); }
 }
 
-/// <summary>Game services (Game Center / Play Games) sign-in. Nobody is signed in here.</summary>
+/// <summary>Game services (Game Center / Play Games) sign-in.</summary>
 public static class GCenter
 {
-    public static string id { get { return string.Empty; } }
+    /// <summary>The signed-in player's id; empty until Initialize. A new run starts signed out.</summary>
+    public static string id { get; internal set; } = string.Empty;
 
-    public static void Initialize() { }
+    /// <summary>Signs in this machine's user as a local player; there is no game service to reach.</summary>
+    public static void Initialize() { id = "local:" + Environment.UserName; }
 
     public static void ShowLeaderboard()
     {
-        Console.WriteLine("[leaderboard] show: nobody signed in");
+        Console.WriteLine(string.IsNullOrEmpty(id) ? "[leaderboard] show: nobody signed in" : "[leaderboard] show for player " + id);
     }
 }
 

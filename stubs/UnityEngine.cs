@@ -701,15 +701,36 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0";
 
         public static void OpenURL(string url) { Console.Out.WriteLine("[url] " + url); }
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        public static event LogCallback logMessageReceived;
+
+        internal static void ClearLogHandlers() { logMessageReceived = null; }
+
+        internal static void RaiseLog(object message, LogType type)
+        {
+            logMessageReceived?.Invoke(message == null ? "Null" : message.ToString(), string.Empty, type);
+        }
+
+        /// <summary>As a phone app closes: the host reads no more lines once EngineLoop.quit is set.</summary>
+        public static void Quit()
+        {
+            Console.Out.WriteLine("[app] the game quit");
+            EngineLoop.quit = true;
+        }
     }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
-        public static void Log(object message) { Write("[log] ", message); }
-        public static void LogError(object message) { Write("[error] ", message); }
+        public static void Log(object message) { Write("[log] ", message, LogType.Log); }
+        public static void LogError(object message) { Write("[error] ", message, LogType.Error); }
 
-        static void Write(string prefix, object message)
+        static void Write(string prefix, object message, LogType type)
         {
+            Application.RaiseLog(message, type);
             if (EngineLoop.muteLogs) return;
             Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
         }
@@ -898,6 +919,9 @@ namespace UnityEngine
     {
         public static bool muteLogs;
 
+        /// <summary>Set by Application.Quit: the game has ended.</summary>
+        public static bool quit;
+
         /// <summary>Live scene objects (not prefabs, not destroyed) in creation order.</summary>
         public static IEnumerable<GameObject> SceneObjects { get { return Engine.objects.ToArray(); } }
 
@@ -1008,6 +1032,9 @@ namespace UnityEngine
             Engine.coroutines.Clear();
             Engine.invokes.Clear();
             Engine.loading = false;
+            quit = false;
+            Application.ClearLogHandlers();
+            global::GCenter.id = string.Empty;
             Time.ResetAll();
             Input.s_pending.Clear();
             Input.s_thisFrame.Clear();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -105,7 +106,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void BackOpensTheExitPopupAndAgainClosesItOptionsLeaderboardAndLogView()
+    public void BackOpensTheExitPopupAndAgainClosesItOptionsAndLeaderboard()
     {
         Play.Start();
         Play.Lines("key Escape");
@@ -116,14 +117,84 @@ public class MenuTests
         Play.Lines("GameControl.OptionsMenu");
         Assert.Contains("Music: on", GameHost.Screen());
         Assert.Contains("Game services: not signed in", GameHost.Screen());
-        Assert.Contains("[leaderboard]", Play.Lines("OptionsPanel.Close", "GameControl.Leaderboard"));
+        Assert.Contains("[leaderboard] show: nobody signed in", Play.Lines("OptionsPanel.Close", "GameControl.Leaderboard"));
+    }
 
+    [Fact]
+    public void TheOptionsButtonsTurnTheMusicOffAndSignInToTheGameServices()
+    {
+        Play.Start();
+        Play.Lines("GameControl.OptionsMenu", "OptionsPanel.Music", "OptionsPanel.GameServices");
+
+        Assert.False(Options.music.content);
+        Assert.Equal(0, MelvovexAudio.musicVolume);
+        Assert.True(Options.connected.content);
+        Assert.Contains("Music: off", GameHost.Screen());
+        Assert.Contains("Game services: signed in", GameHost.Screen());
+        Assert.Contains("[leaderboard] show for player", Play.Lines("OptionsPanel.Close", "GameControl.Leaderboard"));
+    }
+
+    [Fact]
+    public void TheExitPopupsYesQuitsAndTheHostReadsNoMoreLines()
+    {
+        string save = Path.Combine(Path.GetTempPath(), "game-save-" + System.Guid.NewGuid() + ".json");
+        GameHost.Start(save, 1);
+        GeneralStats.ordersCompleted.SetValue(1, false);
+        PlayerPrefs.Save();
+        TextReader input = System.Console.In;
+        StringWriter output = new StringWriter();
+        TextWriter console = System.Console.Out;
+        System.Console.SetIn(new StringReader("wait 8\nkey Escape\nExitPopup.Yes\nGameControl.OptionsMenu\n"));
+        System.Console.SetOut(output);
+        try
+        {
+            Program.Main(new[] { save, "--seed", "1" });
+        }
+        finally
+        {
+            System.Console.SetIn(input);
+            System.Console.SetOut(console);
+            File.Delete(save);
+        }
+        Assert.Contains("> ExitPopup.Yes\n[app] the game quit", output.ToString().Replace("\r", ""));
+        Assert.DoesNotContain("OptionsMenu", output.ToString());
+    }
+
+    [Fact]
+    public void PauseShowsTheLinesTheGameLoggedAndFreezesTime()
+    {
+        Play.Start();
         Play.Lines("GameControl.Pause");
+
         Assert.True(Game.logGO.activeSelf);
+        Assert.StartsWith(Application.version + " | ", Game.logText.text);
         Assert.Equal(0f, Time.timeScale);
         Play.Lines("GameControl.Pause");
         Assert.False(Game.logGO.activeSelf);
         Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void BuyingAnUpgradePaysItsPriceAndRaisesItsLevelOrOpensTheStoreWhenShort()
+    {
+        Play.Start(before: () => GeneralStats.coins.SetValue(500, false));
+        Play.Lines("GameControl.Upgrades", "wait 0.5", "UpgradesPanelController.Buy 1");
+
+        Assert.Equal(100, GeneralStats.coins.content);
+        Assert.Equal(1, GeneralStats.tipsUpgradeLvl.content);
+        Assert.Contains("Level 2", UpgradesPanelController.instance.levelTexts[1].text);
+        Assert.Equal("1200", UpgradesPanelController.instance.priceTexts[1].text);
+        Assert.Equal(Color.red, UpgradesPanelController.instance.priceTexts[1].color);
+
+        Play.Lines("UpgradesPanelController.Buy 1");
+        Assert.Equal(100, GeneralStats.coins.content);
+        Assert.Equal(1, GeneralStats.tipsUpgradeLvl.content);
+        Assert.True(Game.store.gameObject.activeSelf);
+
+        GeneralStats.timeUpgradeLvl.SetValue(GeneralStats.timeUpgradesPrice.Length - 1, false);
+        Play.Lines("StoreController.Close", "UpgradesPanelController.Buy 0");
+        Assert.Equal(100, GeneralStats.coins.content);
+        Assert.False(Game.store.gameObject.activeSelf);
     }
 
     [Fact]

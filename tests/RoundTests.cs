@@ -8,7 +8,7 @@ public class RoundTests
     public void ARoundPaysTipsCountsOrdersAndGivesTheClientCooksTheirProgress()
     {
         Play.Start();
-        string output = Play.Round("burger 7 3 6", "shake 0 2", "burger 7 extra 1 fire");
+        string output = Play.Round("burger 7 3 6 extra 0", "shake 0 2", "burger 7 extra 1 fire");
 
         Assert.Equal(3, output.Split(", +2s").Length - 1);
         Assert.Equal(GameControl.GameStatus.gameOver, GameControl.instance.status);
@@ -18,6 +18,7 @@ public class RoundTests
         Assert.InRange(GeneralStats.coins.content, 30, 45);
         Assert.Equal(new[] { 0, 1, 1, 1 }, System.Array.ConvertAll(new[] { 0, 1, 2, 3 }, i => GeneralStats.chefs[i].Progress()));
         Assert.Equal(3, GeneralStats.zonesActualXP.prefs[0].content);
+        Assert.Equal(2, QuestController.achievements.Find(a => a.id == 3).progression.content);
         string screen = GameHost.Screen();
         Assert.Contains("Served: 3", screen);
         Assert.Contains("CoinsFromTips: " + GeneralStats.coins.content, screen);
