@@ -76,7 +76,7 @@ public class UpgradesPanelController : MonoBehaviour {
 		}
 		WoloAudio.WEvent ("button");
 		GeneralStats.coins.Add (-price);
-		Level (upgrade).SetValue (Level (upgrade).content + 1, false);
+		Level (upgrade).Add (1);
 		GameControl.instance.RefreshCoins ();
 		Refresh ();
 		GameControl.instance.RefreshNotified ();

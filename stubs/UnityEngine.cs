@@ -708,9 +708,9 @@ namespace UnityEngine
 
         internal static void ClearLogHandlers() { logMessageReceived = null; }
 
-        internal static void RaiseLog(object message, LogType type)
+        internal static void RaiseLog(string condition, LogType type)
         {
-            logMessageReceived?.Invoke(message == null ? "Null" : message.ToString(), string.Empty, type);
+            logMessageReceived?.Invoke(condition, string.Empty, type);
         }
 
         /// <summary>As a phone app closes: the host reads no more lines once EngineLoop.quit is set.</summary>
@@ -730,9 +730,10 @@ namespace UnityEngine
 
         static void Write(string prefix, object message, LogType type)
         {
-            Application.RaiseLog(message, type);
+            string text = message == null ? "Null" : message.ToString();
+            Application.RaiseLog(text, type);
             if (EngineLoop.muteLogs) return;
-            Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+            Console.Out.WriteLine(prefix + text);
         }
     }
 
