@@ -67,6 +67,7 @@ public class ClientController : MonoBehaviour {
 	}
 
 	public void Hide(){
+		CancelInvoke ("TweenIn");
 		if (visible) {
 			iTween.Stop (gameObject);
 			TweenOut ();

@@ -84,6 +84,7 @@ public class Curtain : MonoBehaviour
         if (time > minMiddleTime && finished)
         {
             ++step;
+            time = endAnimTime + 0.1f;
             tex.color = new Color(1, 1, 1, 0);
             if(GeneralStats.ordersCompleted.content <= 0)
             {
@@ -104,14 +105,14 @@ public class Curtain : MonoBehaviour
     {
         time -= Time.deltaTime;
         // Slides from y 0 to 10.32 as endAnimTimer / endAnimTime goes from 0 to 1.
-        transform.position = new Vector3(0, Mathf.Lerp(0, 10.32f, startCurve.Evaluate(endAnimTimer / endAnimTime)), 0);
+        transform.position = new Vector3(0, Mathf.Lerp(0, 10.32f, endCurve.Evaluate(endAnimTimer / endAnimTime)), 0);
         endAnimTimer += Time.deltaTime;
         if ((endAnimTimer/ endAnimTime > 1))
         {
             GameControl.instance.StartAnim();
         }
-        // time carries over from the middle phase. If 3.5 s passed there, input returns near 3.4 s
-        // into this phase and the curtain is destroyed at 3.5 s.
+        // time starts at endAnimTime + 0.1 s, so input returns once the slide is over and the
+        // curtain is destroyed 0.1 s later.
         if(time < 0.1f && !GameControl.instance.eventSystem.activeSelf)
         {
             GameControl.instance.AllowItneraction();

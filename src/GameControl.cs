@@ -218,7 +218,7 @@ public class GameControl : MonoBehaviour {
 
     /// <summary>
     /// Resets the main menu layout and texts. With avoidMenu the panel strip snaps to position 0
-    /// with no tween or sound. Otherwise it goes through Quests, which plays a click and animates.
+    /// with no tween or sound. Otherwise it goes through Quests, which animates without a click.
     /// </summary>
     void EnterMain(bool avoidMenu = false) {
         mainHUD.anchoredPosition = Vector3.zero;
@@ -900,7 +900,7 @@ public class GameControl : MonoBehaviour {
     }
 
     public void Quests(bool avoidSound = false) {
-        MelvovexAudio.WEvent("button", 0, 1, 1);
+        if(!avoidSound) MelvovexAudio.WEvent("button", 0, 1, 1);
         iTween.Stop(gameObject);
         QuestController.instance.PrepareAnim();
         // The panel strip slides only when switching from another panel, and quest animations run

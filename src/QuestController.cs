@@ -1198,12 +1198,10 @@ public class QuestController : MonoBehaviour
 						candidateQuests.Add(new Tuple<int, DailyQuestTemplate>(h, pool[h]));
                     }
                 }
-                // This draws a candidate position while trying to exclude the previous pool index.
+                // This draws a candidate position, excluding the position of the previous quest.
                 // The exclusion only applies when there is more than one candidate, so a pool with
-                // a single eligible quest can repeat it. The excluded value is a pool index, but
-                // the draw returns a position in candidateQuests, and the two differ once
-                // dependence filtering skips entries.
-                int index = GameControl.GiveMeANumber(0, candidateQuests.Count - 1, new HashSet<int> { candidateQuests.Count > 1 ? this.activeQuests[i].index.content : -1 });
+                // a single eligible quest can repeat it.
+                int index = GameControl.GiveMeANumber(0, candidateQuests.Count - 1, new HashSet<int> { candidateQuests.Count > 1 ? candidateQuests.FindIndex(c => c.Item1 == this.activeQuests[i].index.content) : -1 });
 				newQuest = candidateQuests[index].Item2;
 
                 this.activeQuests[i].index.SetValue(candidateQuests[index].Item1);
@@ -1221,7 +1219,7 @@ public class QuestController : MonoBehaviour
 
                 this.activeQuests[i].extraInfo.SetValue(shakeIndex);
 
-				StaticAnalytics.NQuest (this.activeQuests [i].objective.ToString (), i, "Assigned");
+				StaticAnalytics.NQuest (newQuest.objective.ToString (), i, "Assigned");
             }
         }
 

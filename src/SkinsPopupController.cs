@@ -191,7 +191,6 @@ public class SkinsPopupController : MonoBehaviour {
 		}
 		else
 		{
-			WoloAudio.WEvent("button",0,1,1);
 			if(skinIndex == 41)
 			{
 				Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.hop");

@@ -266,6 +266,11 @@ namespace UnityEngine
             Engine.invokes.Add(new Engine.InvokeEntry { owner = this, method = methodName, due = Engine.time + delay });
         }
 
+        public void CancelInvoke(string methodName)
+        {
+            Engine.invokes.RemoveAll(e => ReferenceEquals(e.owner, this) && e.method == methodName);
+        }
+
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null)

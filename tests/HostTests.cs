@@ -35,6 +35,20 @@ public class HostTests
     }
 
     [Fact]
+    public void ALongLoadStillEndsTheCurtainOneSlideAfterTheLoaderFinishes()
+    {
+        GameHost.Start(null, 1);
+        GameHost.Wait(2.5f);
+        Curtain.finished = false;
+        GameHost.Wait(4);
+        Curtain.finished = true;
+        GameHost.Wait(1.3f);
+
+        Assert.True(Curtain.instance == null);
+        Assert.True(GameControl.instance.eventSystem.activeSelf);
+    }
+
+    [Fact]
     public void TouchesWaitForTheCurtainAndWrongLinesPrintAnErrorAndTheGameGoesOn()
     {
         GameHost.Start(null, 1);

@@ -45,6 +45,19 @@ public class RoundTests
     }
 
     [Fact]
+    public void AClientServedAsItComesInLeavesWithoutSlidingIn()
+    {
+        Play.Start();
+        Play.Lines("GameControl.PlayButton", "wait 1", "serve burger 7", "wait 0.55", "serve burger 7");
+        Transform clients = Cooking.instance.clientsParent;
+        Transform client = clients.GetChild(clients.childCount - 1);
+
+        Play.Lines("wait 0.4");
+
+        Assert.Equal(Cooking.instance.clientStart, (Vector2)client.position);
+    }
+
+    [Fact]
     public void TheBackKeyPausesAndResumesAndLeavingTheRoundCountsNothing()
     {
         Play.Start();

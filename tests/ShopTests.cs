@@ -32,6 +32,9 @@ public class ShopTests
         Assert.Equal(0, GameControl.instance.chef.skinID);
         Assert.False(Skins.popup.gameObject.activeSelf);
         Assert.Contains("cook Rosa wearing costume 0", GameHost.Screen());
+        SkinPanel card = Skins.menuPages.SelectMany(p => p.panels).First(c => c.skinID == 0);
+        Assert.Equal(Color.white, card.back.color);
+        Assert.Equal(Color.white, card.front.color);
     }
 
     [Fact]
